@@ -1,0 +1,668 @@
+namespace KNmMagbeBD
+{
+    using System;
+    using System.Runtime.InteropServices;
+    using System.ServiceModel;
+    using KactusDiscovery;
+
+    /// <summary>
+    /// COM entry point that forwards each call to the remote service channel held in com. The
+    /// AutoDual class interface exposes every public member to late- and early-bound COM callers,
+    /// including those not listed in IKNmMagbe. Set_Appserver must run before any other call,
+    /// because com stays null until then.
+    /// </summary>
+    [ClassInterface(ClassInterfaceType.AutoDual), ComVisible(true), Guid("12A58E60-B1E8-4C7F-8251-5EABAECC5E53"), ProgId("KNmMagbeBD.KNmMagbe")]
+    public class KNmMagbe : IKNmMagbe, Midas.IAppServer, IDisposable
+    {
+        /// <summary>
+        /// Message returned to COM callers in place of the transport text when a call fails with a
+        /// timeout or a communication error and is not retried.
+        /// </summary>
+        private string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
+        private ServiceReference.IKNmMagbeWCF com;
+        /// <summary>
+        /// g_data_in, g_valueA and g_valueB keep the last login input and endpoint values so that
+        /// InicializaServer can rebuild the session without the caller.
+        /// </summary>
+        private object g_data_in;
+        private object g_data_out;
+        private string g_Txterror;
+        private string g_valueA;
+        private string g_valueB;
+
+        public KNmMagbe()
+        {
+        }
+
+        /// <summary>
+        /// Rebuilds the channel from the stored endpoint values and replays the last login, because
+        /// a new session channel starts without the server-side login state. It only works after
+        /// both Set_Appserver and ProgramLogin have run once.
+        /// </summary>
+        private void InicializaServer()
+        {
+            this.Set_Appserver(this.g_valueA, this.g_valueB);
+            // Only a return of 1 counts as a failed login here. A 0 from a transport failure
+            // inside ProgramLogin passes through, and the retried call then runs on the new
+            // channel.
+            if (1 == this.ProgramLogin(this.g_data_in, out this.g_data_out, out this.g_Txterror))
+            {
+                throw new COMException(this.g_Txterror);
+            }
+        }
+
+        public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
+        {
+            try
+            {
+                // The order of the catch clauses matters: FaultException derives from
+                // CommunicationException, so it must come first. Otherwise a server-side fault
+                // would trigger a reconnect and a second execution.
+                object obj2 = this.com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                if (obj2 == null)
+                {
+                    // A null result becomes DBNull so the COM caller always receives a variant
+                    // that it can test, not an empty reference.
+                    return DBNull.Value;
+                }
+                return obj2;
+            }
+            catch (FaultException exception)
+            {
+                throw new COMException(exception.Message);
+            }
+            catch (CommunicationException)
+            {
+                // The connection dropped, so the method reconnects, logs in again and retries
+                // exactly once. Any exception thrown by InicializaServer or by the retried call
+                // propagates unchanged, because it is raised outside the try block.
+                this.InicializaServer();
+                object obj3 = this.com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                if (obj3 == null)
+                {
+                    return DBNull.Value;
+                }
+                return obj3;
+            }
+            catch (TimeoutException)
+            {
+                // A timeout gets the same single reconnect-and-retry as a communication error.
+                // This applies only to this method, AS_GetRecords and EjecutarSQL.
+                this.InicializaServer();
+                object obj4 = this.com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                if (obj4 == null)
+                {
+                    return DBNull.Value;
+                }
+                return obj4;
+            }
+            catch (Exception exception3)
+            {
+                throw new COMException(exception3.GetType().FullName + exception3.Message);
+            }
+        }
+
+        public object AS_GetRecords(string ProviderName, int Count, out int RecsOut, int Options, string CommandText, ref object Params, ref object OwnerData)
+        {
+            // The service contract expects a string and an object array, so a null CommandText and
+            // a DBNull Params are normalized before they are sent.
+            if (CommandText == null)
+            {
+                CommandText = "";
+            }
+            if (Params is DBNull)
+            {
+                Params = "";
+            }
+            // A scalar Params is wrapped in a one-element array. For example, DBNull becomes { ""
+            // }, and 5 becomes { 5 }. An object[] is passed through as is.
+            object[] objArray = new object[] { Params };
+            if ((Params is object[]) && !(Params is DBNull))
+            {
+                objArray = (object[]) Params;
+            }
+            try
+            {
+                object obj2 = this.com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref objArray, ref OwnerData);
+                // The ref Params handed back to the caller is always an empty string. Whatever the
+                // service returns in objArray is dropped.
+                Params = "";
+                return obj2;
+            }
+            catch (FaultException exception)
+            {
+                throw new COMException(exception.Message);
+            }
+            catch (CommunicationException)
+            {
+                this.InicializaServer();
+                object obj3 = this.com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref objArray, ref OwnerData);
+                Params = "";
+                return obj3;
+            }
+            catch (TimeoutException)
+            {
+                this.InicializaServer();
+                object obj4 = this.com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref objArray, ref OwnerData);
+                Params = "";
+                return obj4;
+            }
+            catch (Exception exception3)
+            {
+                throw new COMException(exception3.GetType().FullName + exception3.Message);
+            }
+        }
+
+        public object AS_DataRequest(string ProviderName, object Data)
+        {
+            object[] objArray;
+            // DBNull is sent as a one-element array holding an empty string. Any value that is
+            // neither DBNull nor object[] fails the cast before the try block, so it reaches the
+            // caller as an InvalidCastException, not a COMException.
+            if (Data is DBNull)
+            {
+                objArray = new object[] { "" };
+            }
+            else
+            {
+                objArray = (object[]) Data;
+            }
+            try
+            {
+                return this.com.AS_DataRequest(ProviderName, objArray);
+            }
+            catch (FaultException exception)
+            {
+                throw new COMException(exception.Message);
+            }
+            catch (CommunicationException)
+            {
+                this.InicializaServer();
+                return this.com.AS_DataRequest(ProviderName, objArray);
+            }
+            catch (TimeoutException exception3)
+            {
+                throw new COMException(exception3.GetType().FullName + this.Message);
+            }
+            catch (Exception exception4)
+            {
+                throw new COMException(exception4.GetType().FullName + exception4.Message);
+            }
+        }
+
+        public object AS_GetProviderNames()
+        {
+            try
+            {
+                return this.com.AS_GetProviderNames();
+            }
+            catch (FaultException exception)
+            {
+                throw new COMException(exception.Message);
+            }
+            catch (CommunicationException)
+            {
+                this.InicializaServer();
+                return this.com.AS_GetProviderNames();
+            }
+            catch (TimeoutException exception3)
+            {
+                throw new COMException(exception3.GetType().FullName + this.Message);
+            }
+            catch (Exception exception4)
+            {
+                throw new COMException(exception4.GetType().FullName + exception4.Message);
+            }
+        }
+
+        public object AS_GetParams(string ProviderName, ref object OwnerData)
+        {
+            try
+            {
+                return this.com.AS_GetParams(ProviderName, ref OwnerData);
+            }
+            catch (FaultException exception)
+            {
+                throw new COMException(exception.Message);
+            }
+            catch (CommunicationException)
+            {
+                this.InicializaServer();
+                return this.com.AS_GetParams(ProviderName, ref OwnerData);
+            }
+            catch (TimeoutException exception3)
+            {
+                throw new COMException(exception3.GetType().FullName + this.Message);
+            }
+            catch (Exception exception4)
+            {
+                throw new COMException(exception4.GetType().FullName + exception4.Message);
+            }
+        }
+
+        public object AS_RowRequest(string ProviderName, object Row, int RequestType, ref object OwnerData)
+        {
+            try
+            {
+                return this.com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
+            }
+            catch (FaultException exception)
+            {
+                throw new COMException(exception.Message);
+            }
+            catch (CommunicationException)
+            {
+                this.InicializaServer();
+                return this.com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
+            }
+            catch (TimeoutException exception3)
+            {
+                throw new COMException(exception3.GetType().FullName + this.Message);
+            }
+            catch (Exception exception4)
+            {
+                throw new COMException(exception4.GetType().FullName + exception4.Message);
+            }
+        }
+
+        public void AS_Execute(string ProviderName, string CommandText, ref object Params, ref object OwnerData)
+        {
+            try
+            {
+                this.com.AS_Execute(ProviderName, CommandText, ref Params, ref OwnerData);
+            }
+            catch (FaultException exception)
+            {
+                throw new COMException(exception.Message);
+            }
+            catch (CommunicationException exception2)
+            {
+                // AS_Execute never reconnects. A communication error is reported with the
+                // transport's own message text.
+                throw new COMException(exception2.Message);
+            }
+            catch (TimeoutException exception3)
+            {
+                throw new COMException(exception3.GetType().FullName + this.Message);
+            }
+            catch (Exception exception4)
+            {
+                throw new COMException(exception4.GetType().FullName + exception4.Message);
+            }
+        }
+
+        public int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError)
+        {
+            try
+            {
+                // The input is stored before the cast and the call, so a later reconnect replays
+                // this exact login even if this attempt fails.
+                this.g_data_in = p_data_in;
+                object[] pDataIN = (object[]) p_data_in;
+                object[] pDataOUT = null;
+                int num = this.com.ProgramLogin(pDataIN, out pDataOUT, out p_txtError);
+                p_data_out = pDataOUT;
+                return num;
+            }
+            catch (FaultException exception)
+            {
+                throw new COMException(exception.Message);
+            }
+            catch (CommunicationException exception2)
+            {
+                // A transport failure is reported through the return value 0 and p_txtError, not
+                // as a COM error. p_data_out then holds the integer 0, not an array.
+                p_data_out = 0;
+                p_txtError = exception2.Message;
+                return 0;
+            }
+            catch (TimeoutException exception3)
+            {
+                p_data_out = 0;
+                p_txtError = exception3.Message;
+                return 0;
+            }
+            catch (Exception exception4)
+            {
+                throw new COMException(exception4.Message);
+            }
+        }
+
+        public int Generic(object pDataIN, out object pDataOUT)
+        {
+            object[] objArray;
+            // A DBNull input is sent as { "" } so the service always receives an array.
+            if (pDataIN is DBNull)
+            {
+                objArray = new object[] { "" };
+            }
+            else
+            {
+                objArray = (object[]) pDataIN;
+            }
+            try
+            {
+                object[] objArray2 = null;
+                int num = this.com.Generic(objArray, out objArray2);
+                pDataOUT = objArray2;
+                return num;
+            }
+            catch (FaultException exception)
+            {
+                throw new COMException(exception.Message);
+            }
+            catch (CommunicationException exception2)
+            {
+                throw new COMException(exception2.GetType().FullName + this.Message);
+            }
+            catch (TimeoutException exception3)
+            {
+                throw new COMException(exception3.GetType().FullName + this.Message);
+            }
+            catch (Exception exception4)
+            {
+                throw new COMException(exception4.GetType().FullName + exception4.Message);
+            }
+        }
+
+        /// <summary>
+        /// A faulted channel must be aborted, because Close on a faulted channel throws. Any other
+        /// state is closed in the normal way.
+        /// </summary>
+        public void Dispose()
+        {
+            if (this.com != null)
+            {
+                // The cast holds because the channel produced by ServiceWrapper implements
+                // IClientChannel as well as the contract.
+                IClientChannel channel = (IClientChannel) this.com;
+                if (channel.State == CommunicationState.Faulted)
+                {
+                    channel.Abort();
+                }
+                else
+                {
+                    channel.Close();
+                }
+            }
+        }
+
+        public DateTime BuscarFechaServidor()
+        {
+            try
+            {
+                return this.com.BuscarFechaServidor();
+            }
+            catch (FaultException exception)
+            {
+                throw new COMException(exception.Message);
+            }
+            catch (CommunicationException exception2)
+            {
+                // The date lookup has no retry. Both transport failures surface as a COMException
+                // that carries the inactivity message.
+                throw new COMException(exception2.GetType().FullName + "  " + this.Message);
+            }
+            catch (TimeoutException exception3)
+            {
+                throw new COMException(exception3.GetType().FullName + "  " + this.Message);
+            }
+            catch (Exception exception4)
+            {
+                throw new COMException(exception4.GetType().FullName + "  " + exception4.Message);
+            }
+        }
+
+        public void ActualizarSalidas(string pStCodProg)
+        {
+            try
+            {
+                this.com.ActualizarSalidas(pStCodProg);
+            }
+            catch (FaultException exception)
+            {
+                throw new COMException(exception.Message);
+            }
+            catch (CommunicationException exception2)
+            {
+                throw new COMException(exception2.GetType().FullName + "  " + this.Message);
+            }
+            catch (TimeoutException exception3)
+            {
+                throw new COMException(exception3.GetType().FullName + "  " + this.Message);
+            }
+            catch (Exception exception4)
+            {
+                throw new COMException(exception4.GetType().FullName + "  " + exception4.Message);
+            }
+        }
+
+        public void BuscarPathProgramaArreglo(object pArrPrograma, string pStParams, string pStTipUsua, string pStCodUsua, out object pDataOUT)
+        {
+            try
+            {
+                // Every array-taking method from here on casts directly, so a caller that passes
+                // DBNull or a scalar gets an InvalidCastException wrapped as a COMException.
+                object[] objArray = (object[]) pArrPrograma;
+                object[] objArray2 = null;
+                this.com.BuscarPathProgramaArreglo(objArray, pStParams, pStTipUsua, pStCodUsua, out objArray2);
+                pDataOUT = objArray2;
+            }
+            catch (FaultException exception)
+            {
+                throw new COMException(exception.Message);
+            }
+            catch (CommunicationException exception2)
+            {
+                throw new COMException(exception2.GetType().FullName + "  " + this.Message);
+            }
+            catch (TimeoutException exception3)
+            {
+                throw new COMException(exception3.GetType().FullName + "  " + this.Message);
+            }
+            catch (Exception exception4)
+            {
+                throw new COMException(exception4.GetType().FullName + "  " + exception4.Message);
+            }
+        }
+
+        public int GenerarRMT(object pDataIN)
+        {
+            try
+            {
+                object[] objArray = (object[]) pDataIN;
+                return this.com.GenerarRMT(objArray);
+            }
+            catch (FaultException exception)
+            {
+                throw new COMException(exception.Message);
+            }
+            catch (CommunicationException exception2)
+            {
+                throw new COMException(exception2.GetType().FullName + "  " + this.Message);
+            }
+            catch (TimeoutException exception3)
+            {
+                throw new COMException(exception3.GetType().FullName + "  " + this.Message);
+            }
+            catch (Exception exception4)
+            {
+                throw new COMException(exception4.GetType().FullName + "  " + exception4.Message);
+            }
+        }
+
+        public void AsignaEmpresa(object pDataIN)
+        {
+            try
+            {
+                object[] objArray = (object[]) pDataIN;
+                this.com.AsignaEmpresa(objArray);
+            }
+            catch (FaultException exception)
+            {
+                throw new COMException(exception.Message);
+            }
+            catch (CommunicationException exception2)
+            {
+                throw new COMException(exception2.GetType().FullName + "  " + this.Message);
+            }
+            catch (TimeoutException exception3)
+            {
+                throw new COMException(exception3.GetType().FullName + "  " + this.Message);
+            }
+            catch (Exception exception4)
+            {
+                throw new COMException(exception4.GetType().FullName + "  " + exception4.Message);
+            }
+        }
+
+        public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
+        {
+            try
+            {
+                // The SQL call is retried once after a reconnect on both a communication error and
+                // a timeout. The input is cast again for the retry.
+                object[] objArray = (object[]) pDataIN;
+                object[] objArray1 = null;
+                int num = this.com.EjecutarSQL(objArray, out objArray1, out pStError);
+                pDataOUT = objArray1;
+                return num;
+            }
+            catch (FaultException exception)
+            {
+                throw new COMException(exception.Message);
+            }
+            catch (CommunicationException)
+            {
+                this.InicializaServer();
+                object[] objArray2 = (object[]) pDataIN;
+                object[] objArray3 = null;
+                int num2 = this.com.EjecutarSQL(objArray2, out objArray3, out pStError);
+                pDataOUT = objArray3;
+                return num2;
+            }
+            catch (TimeoutException)
+            {
+                this.InicializaServer();
+                object[] objArray4 = (object[]) pDataIN;
+                object[] objArray5 = null;
+                int num3 = this.com.EjecutarSQL(objArray4, out objArray5, out pStError);
+                pDataOUT = objArray5;
+                return num3;
+            }
+            catch (Exception exception)
+            {
+                throw new COMException(exception.GetType().FullName + "  " + exception.Message);
+            }
+        }
+
+        /// <summary>
+        /// Procedimiento and Timer do not reconnect. Any transport failure becomes a COMException
+        /// with the inactivity message.
+        /// </summary>
+        public int Procedimiento(object pDataIn, out object pDataOut, out string pStError)
+        {
+            try
+            {
+                object[] objArray = (object[]) pDataIn;
+                object[] objArray2 = null;
+                int num = this.com.Procedimiento(objArray, out objArray2, out pStError);
+                pDataOut = objArray2;
+                return num;
+            }
+            catch (FaultException exception)
+            {
+                throw new COMException(exception.Message);
+            }
+            catch (CommunicationException exception2)
+            {
+                throw new COMException(exception2.GetType().FullName + "  " + this.Message);
+            }
+            catch (TimeoutException exception3)
+            {
+                throw new COMException(exception3.GetType().FullName + "  " + this.Message);
+            }
+            catch (Exception exception4)
+            {
+                throw new COMException(exception4.GetType().FullName + "  " + exception4.Message);
+            }
+        }
+
+        public int Timer(object pDataIn, out object pDataOut, out string pStError)
+        {
+            try
+            {
+                object[] objArray = (object[]) pDataIn;
+                object[] objArray2 = null;
+                int num = this.com.Timer(objArray, out objArray2, out pStError);
+                pDataOut = objArray2;
+                return num;
+            }
+            catch (FaultException exception)
+            {
+                throw new COMException(exception.Message);
+            }
+            catch (CommunicationException exception2)
+            {
+                throw new COMException(exception2.GetType().FullName + "  " + this.Message);
+            }
+            catch (TimeoutException exception3)
+            {
+                throw new COMException(exception3.GetType().FullName + "  " + this.Message);
+            }
+            catch (Exception exception4)
+            {
+                throw new COMException(exception4.GetType().FullName + "  " + exception4.Message);
+            }
+        }
+
+        public int Procesar(object pDataIn, out object pDataOut, out string pStError)
+        {
+            try
+            {
+                object[] objArray = (object[]) pDataIn;
+                object[] objArray2 = null;
+                int num = this.com.Procesar(objArray, out objArray2, out pStError);
+                pDataOut = objArray2;
+                return num;
+            }
+            catch (FaultException exception)
+            {
+                throw new COMException(exception.Message);
+            }
+            catch (CommunicationException exception2)
+            {
+                // Like ProgramLogin, Procesar reports a transport failure as return value 0 with
+                // the message in pStError, and pDataOut set to the integer 0.
+                pDataOut = 0;
+                pStError = exception2.Message;
+                return 0;
+            }
+            catch (TimeoutException exception3)
+            {
+                pDataOut = 0;
+                pStError = exception3.Message;
+                return 0;
+            }
+            catch (Exception exception4)
+            {
+                throw new COMException(exception4.GetType().FullName + "  " + exception4.Message);
+            }
+        }
+
+        /// <summary>
+        /// The endpoint values are kept for InicializaServer. Each call replaces com with a new
+        /// channel, and calls made on the old channel do not move to the new one.
+        /// </summary>
+        public void Set_Appserver(string valueA, string valueB)
+        {
+            this.g_valueA = valueA;
+            this.g_valueB = valueB;
+            this.com = new ServiceWrapper<ServiceReference.IKNmMagbeWCF>(valueA, valueB).Channel;
+        }
+
+        private void OnChannelFaulted(object sender, EventArgs e)
+        {
+        }
+    }
+}
