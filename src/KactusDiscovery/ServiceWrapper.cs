@@ -1,0 +1,23 @@
+namespace KactusDiscovery
+{
+    using System.ServiceModel;
+
+    /// <summary>
+    /// Builds the session channel to the application server at net.tcp://valueA:valueB/, where
+    /// valueA is the host and valueB the port. It opens nothing itself, keeps no settings and does
+    /// not retry: KNmMagbe does the reconnecting.
+    /// </summary>
+    public class ServiceWrapper<T>
+    {
+        public ServiceWrapper(string valueA, string valueB)
+        {
+            ChannelFactory<T> factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None), new EndpointAddress("net.tcp://" + valueA + ":" + valueB + "/"));
+            this.Channel = factory.CreateChannel();
+        }
+
+        /// <summary>
+        /// The channel, which implements IClientChannel as well as T.
+        /// </summary>
+        public T Channel { get; private set; }
+    }
+}
