@@ -91,10 +91,10 @@ namespace KNmMagbeBD.Tests
             Assert.Equal(DBNull.Value, this.servidor.AS_ApplyUpdates("Clientes", "fila1", 0, out errores, ref dueno));
             Assert.Equal("fila1", this.servidor.AS_GetRecords("Clientes", 5, out registros, 0, null, ref parametros, ref dueno));
             Assert.Equal(5, registros);
-            Assert.Equal("", parametros);
             parametros = "7";
             this.servidor.AS_Execute("Pedidos", "DELETE", ref parametros, ref dueno);
             Assert.Equal("DELETE", this.servidor.AS_GetRecords("Pedidos", 1, out registros, 0, "", ref parametros, ref dueno));
+            Assert.Equal("", parametros);
             Assert.Equal("Clientes,Pedidos", this.servidor.AS_GetProviderNames());
             Assert.Equal("", this.servidor.AS_DataRequest("Clientes", DBNull.Value));
             Assert.Equal("dueno", this.servidor.AS_GetParams("Clientes", ref dueno));
