@@ -84,17 +84,12 @@ namespace KNmMagbeBD
                 }
                 return obj3;
             }
-            catch (TimeoutException)
+            catch (TimeoutException exception2)
             {
-                // A timeout gets the same single reconnect-and-retry as a communication error.
-                // This applies only to this method, AS_GetRecords and EjecutarSQL.
+                // A timeout gets the same reconnect as a communication error, but no retry: the
+                // server may already have applied the delta, and a second call would apply it again.
                 this.InicializaServer();
-                object obj4 = this.com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (obj4 == null)
-                {
-                    return DBNull.Value;
-                }
-                return obj4;
+                throw new COMException(exception2.GetType().FullName + this.Message);
             }
             catch (Exception exception3)
             {
@@ -520,8 +515,9 @@ namespace KNmMagbeBD
         {
             try
             {
-                // The SQL call is retried once after a reconnect on both a communication error and
-                // a timeout. The input is cast again for the retry.
+                // The SQL call reconnects on both a communication error and a timeout, but it is
+                // retried only after a communication error: after a timeout the server may already
+                // have run it. The input is cast again for the retry.
                 object[] objArray = (object[]) pDataIN;
                 object[] objArray1 = null;
                 int num = this.com.EjecutarSQL(objArray, out objArray1, out pStError);
@@ -541,14 +537,10 @@ namespace KNmMagbeBD
                 pDataOUT = objArray3;
                 return num2;
             }
-            catch (TimeoutException)
+            catch (TimeoutException exception2)
             {
                 this.InicializaServer();
-                object[] objArray4 = (object[]) pDataIN;
-                object[] objArray5 = null;
-                int num3 = this.com.EjecutarSQL(objArray4, out objArray5, out pStError);
-                pDataOUT = objArray5;
-                return num3;
+                throw new COMException(exception2.GetType().FullName + "  " + this.Message);
             }
             catch (Exception exception)
             {
@@ -651,13 +643,17 @@ namespace KNmMagbeBD
         }
 
         /// <summary>
-        /// The endpoint values are kept for InicializaServer. Each call replaces com with a new
-        /// channel, and calls made on the old channel do not move to the new one.
+        /// The endpoint values are kept for InicializaServer. Each call aborts the old channel and
+        /// replaces com with a new one, and calls made on the old channel do not move to the new one.
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
             this.g_valueA = valueA;
             this.g_valueB = valueB;
+            if (this.com != null)
+            {
+                ((IClientChannel) this.com).Abort();
+            }
             this.com = new ServiceWrapper<ServiceReference.IKNmMagbeWCF>(valueA, valueB).Channel;
         }
 

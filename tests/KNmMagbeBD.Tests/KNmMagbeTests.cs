@@ -149,8 +149,28 @@ namespace KNmMagbeBD.Tests
         {
             this.Ingresar("secreta");
             this.Reiniciar("ana:secreta");
-            Assert.Equal(1, this.servidor.EjecutarSQL(new object[] { "SELECT 2" }, out this.datos, out this.error));
-            Assert.Equal(new object[] { "ana", null, "SELECT 2" }, (object[]) this.datos);
+            int registros;
+            object dueno = "dueno", parametros = DBNull.Value;
+            Assert.Null(this.servidor.AS_GetRecords("Clientes", 5, out registros, 0, "", ref parametros, ref dueno));
+            Assert.Equal(5, registros);
+        }
+
+        /// <summary>
+        /// A delta or an SQL text whose call timed out may already have run on the server, so it
+        /// is not sent again: the session is rebuilt and the caller gets the inactivity message.
+        /// </summary>
+        [Fact]
+        public void TiempoAgotadoNoRepiteLaActualizacionNiElSQL()
+        {
+            this.Ingresar("secreta");
+            this.Reiniciar("ana:secreta");
+            int errores, registros;
+            object dueno = "dueno", parametros = DBNull.Value;
+            Assert.Contains("El tiempo de inactividad ha sido superado", Assert.Throws<COMException>(() => this.servidor.AS_ApplyUpdates("Clientes", "fila1", 0, out errores, ref dueno)).Message);
+            Assert.Null(this.servidor.AS_GetRecords("Clientes", 1, out registros, 0, "", ref parametros, ref dueno));
+            this.Reiniciar("ana:secreta");
+            Assert.Contains("El tiempo de inactividad ha sido superado", Assert.Throws<COMException>(() => this.servidor.EjecutarSQL(new object[] { "x" }, out this.datos, out this.error)).Message);
+            Assert.Equal(1, this.servidor.EjecutarSQL(new object[] { "y" }, out this.datos, out this.error));
         }
 
         [Fact]
