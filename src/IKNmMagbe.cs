@@ -14,7 +14,7 @@ namespace KNmMagbeBD
         /// Must be called first. It creates the channel and stores the values that later reconnects
         /// reuse.
         /// </summary>
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string servidor, string puerto);
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
         int Generic(object pDataIN, out object pDataOUT);
         DateTime BuscarFechaServidor();

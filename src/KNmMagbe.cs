@@ -21,14 +21,14 @@ namespace KNmMagbeBD
         private string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
         private ServiceReference.IKNmMagbeWCF com;
         /// <summary>
-        /// g_data_in, g_valueA and g_valueB keep the last login input and endpoint values so that
+        /// g_data_in, g_servidor and g_puerto keep the last login input and endpoint values so that
         /// InicializaServer can rebuild the session without the caller.
         /// </summary>
         private object g_data_in;
         private object g_data_out;
         private string g_Txterror;
-        private string g_valueA;
-        private string g_valueB;
+        private string g_servidor;
+        private string g_puerto;
 
         public KNmMagbe()
         {
@@ -41,7 +41,7 @@ namespace KNmMagbeBD
         /// </summary>
         private void InicializaServer()
         {
-            this.Set_Appserver(this.g_valueA, this.g_valueB);
+            this.Set_Appserver(this.g_servidor, this.g_puerto);
             // Only a return of 1 counts as a failed login here. A 0 from a transport failure
             // inside ProgramLogin passes through, and the retried call then runs on the new
             // channel.
@@ -646,15 +646,15 @@ namespace KNmMagbeBD
         /// The endpoint values are kept for InicializaServer. Each call aborts the old channel and
         /// replaces com with a new one, and calls made on the old channel do not move to the new one.
         /// </summary>
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string servidor, string puerto)
         {
-            this.g_valueA = valueA;
-            this.g_valueB = valueB;
+            this.g_servidor = servidor;
+            this.g_puerto = puerto;
             if (this.com != null)
             {
                 ((IClientChannel) this.com).Abort();
             }
-            this.com = new ServiceWrapper<ServiceReference.IKNmMagbeWCF>(valueA, valueB).Channel;
+            this.com = new ServiceWrapper<ServiceReference.IKNmMagbeWCF>(servidor, puerto).Channel;
         }
 
         private void OnChannelFaulted(object sender, EventArgs e)

@@ -3,15 +3,14 @@ namespace KactusDiscovery
     using System.ServiceModel;
 
     /// <summary>
-    /// Builds the session channel to the application server at net.tcp://valueA:valueB/, where
-    /// valueA is the host and valueB the port. It opens nothing itself, keeps no settings and does
-    /// not retry: KNmMagbe does the reconnecting.
+    /// Builds the session channel to the application server at net.tcp://servidor:puerto/. It opens
+    /// nothing itself, keeps no settings and does not retry: KNmMagbe does the reconnecting.
     /// </summary>
     public class ServiceWrapper<T>
     {
-        public ServiceWrapper(string valueA, string valueB)
+        public ServiceWrapper(string servidor, string puerto)
         {
-            ChannelFactory<T> factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None), new EndpointAddress("net.tcp://" + valueA + ":" + valueB + "/"));
+            ChannelFactory<T> factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None), new EndpointAddress("net.tcp://" + servidor + ":" + puerto + "/"));
             this.Channel = factory.CreateChannel();
         }
 
