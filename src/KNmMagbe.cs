@@ -58,14 +58,14 @@ namespace KNmMagbeBD
                 // The order of the catch clauses matters: FaultException derives from
                 // CommunicationException, so it must come first. Otherwise a server-side fault
                 // would trigger a reconnect and a second execution.
-                object obj2 = this.com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (obj2 == null)
+                object resultado = this.com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                if (resultado == null)
                 {
                     // A null result becomes DBNull so the COM caller always receives a variant
                     // that it can test, not an empty reference.
                     return DBNull.Value;
                 }
-                return obj2;
+                return resultado;
             }
             catch (FaultException exception)
             {
@@ -77,12 +77,12 @@ namespace KNmMagbeBD
                 // exactly once. Any exception thrown by InicializaServer or by the retried call
                 // propagates unchanged, because it is raised outside the try block.
                 this.InicializaServer();
-                object obj3 = this.com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (obj3 == null)
+                object resultado = this.com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                if (resultado == null)
                 {
                     return DBNull.Value;
                 }
-                return obj3;
+                return resultado;
             }
             catch (TimeoutException exception)
             {
@@ -111,18 +111,18 @@ namespace KNmMagbeBD
             }
             // A scalar Params is wrapped in a one-element array. For example, DBNull becomes { ""
             // }, and 5 becomes { 5 }. An object[] is passed through as is.
-            object[] objArray = new object[] { Params };
-            if ((Params is object[]) && !(Params is DBNull))
+            object[] parametros = new object[] { Params };
+            if (Params is object[])
             {
-                objArray = (object[]) Params;
+                parametros = (object[]) Params;
             }
             try
             {
-                object obj2 = this.com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref objArray, ref OwnerData);
+                object resultado = this.com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref parametros, ref OwnerData);
                 // The ref Params handed back to the caller is always an empty string. Whatever the
-                // service returns in objArray is dropped.
+                // service returns in parametros is dropped.
                 Params = "";
-                return obj2;
+                return resultado;
             }
             catch (FaultException exception)
             {
@@ -131,16 +131,16 @@ namespace KNmMagbeBD
             catch (CommunicationException)
             {
                 this.InicializaServer();
-                object obj3 = this.com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref objArray, ref OwnerData);
+                object resultado = this.com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref parametros, ref OwnerData);
                 Params = "";
-                return obj3;
+                return resultado;
             }
             catch (TimeoutException)
             {
                 this.InicializaServer();
-                object obj4 = this.com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref objArray, ref OwnerData);
+                object resultado = this.com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref parametros, ref OwnerData);
                 Params = "";
-                return obj4;
+                return resultado;
             }
             catch (Exception exception)
             {
@@ -150,21 +150,21 @@ namespace KNmMagbeBD
 
         public object AS_DataRequest(string ProviderName, object Data)
         {
-            object[] objArray;
+            object[] datos;
             // DBNull is sent as a one-element array holding an empty string. Any value that is
             // neither DBNull nor object[] fails the cast before the try block, so it reaches the
             // caller as an InvalidCastException, not a COMException.
             if (Data is DBNull)
             {
-                objArray = new object[] { "" };
+                datos = new object[] { "" };
             }
             else
             {
-                objArray = (object[]) Data;
+                datos = (object[]) Data;
             }
             try
             {
-                return this.com.AS_DataRequest(ProviderName, objArray);
+                return this.com.AS_DataRequest(ProviderName, datos);
             }
             catch (FaultException exception)
             {
@@ -173,7 +173,7 @@ namespace KNmMagbeBD
             catch (CommunicationException)
             {
                 this.InicializaServer();
-                return this.com.AS_DataRequest(ProviderName, objArray);
+                return this.com.AS_DataRequest(ProviderName, datos);
             }
             catch (TimeoutException exception)
             {
@@ -293,11 +293,10 @@ namespace KNmMagbeBD
                 // The input is stored before the cast and the call, so a later reconnect replays
                 // this exact login even if this attempt fails.
                 this.g_data_in = p_data_in;
-                object[] pDataIN = (object[]) p_data_in;
-                object[] pDataOUT = null;
-                int num = this.com.ProgramLogin(pDataIN, out pDataOUT, out p_txtError);
-                p_data_out = pDataOUT;
-                return num;
+                object[] salida;
+                int resultado = this.com.ProgramLogin((object[]) p_data_in, out salida, out p_txtError);
+                p_data_out = salida;
+                return resultado;
             }
             catch (FaultException exception)
             {
@@ -325,22 +324,22 @@ namespace KNmMagbeBD
 
         public int Generic(object pDataIN, out object pDataOUT)
         {
-            object[] objArray;
+            object[] entrada;
             // A DBNull input is sent as { "" } so the service always receives an array.
             if (pDataIN is DBNull)
             {
-                objArray = new object[] { "" };
+                entrada = new object[] { "" };
             }
             else
             {
-                objArray = (object[]) pDataIN;
+                entrada = (object[]) pDataIN;
             }
             try
             {
-                object[] objArray2 = null;
-                int num = this.com.Generic(objArray, out objArray2);
-                pDataOUT = objArray2;
-                return num;
+                object[] salida;
+                int resultado = this.com.Generic(entrada, out salida);
+                pDataOUT = salida;
+                return resultado;
             }
             catch (FaultException exception)
             {
@@ -438,10 +437,9 @@ namespace KNmMagbeBD
             {
                 // Every array-taking method from here on casts directly, so a caller that passes
                 // DBNull or a scalar gets an InvalidCastException wrapped as a COMException.
-                object[] objArray = (object[]) pArrPrograma;
-                object[] objArray2 = null;
-                this.com.BuscarPathProgramaArreglo(objArray, pStParams, pStTipUsua, pStCodUsua, out objArray2);
-                pDataOUT = objArray2;
+                object[] salida;
+                this.com.BuscarPathProgramaArreglo((object[]) pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out salida);
+                pDataOUT = salida;
             }
             catch (FaultException exception)
             {
@@ -465,8 +463,7 @@ namespace KNmMagbeBD
         {
             try
             {
-                object[] objArray = (object[]) pDataIN;
-                return this.com.GenerarRMT(objArray);
+                return this.com.GenerarRMT((object[]) pDataIN);
             }
             catch (FaultException exception)
             {
@@ -490,8 +487,7 @@ namespace KNmMagbeBD
         {
             try
             {
-                object[] objArray = (object[]) pDataIN;
-                this.com.AsignaEmpresa(objArray);
+                this.com.AsignaEmpresa((object[]) pDataIN);
             }
             catch (FaultException exception)
             {
@@ -518,11 +514,10 @@ namespace KNmMagbeBD
                 // The SQL call reconnects on both a communication error and a timeout, but it is
                 // retried only after a communication error: after a timeout the server may already
                 // have run it. The input is cast again for the retry.
-                object[] objArray = (object[]) pDataIN;
-                object[] objArray1 = null;
-                int num = this.com.EjecutarSQL(objArray, out objArray1, out pStError);
-                pDataOUT = objArray1;
-                return num;
+                object[] salida;
+                int resultado = this.com.EjecutarSQL((object[]) pDataIN, out salida, out pStError);
+                pDataOUT = salida;
+                return resultado;
             }
             catch (FaultException exception)
             {
@@ -531,11 +526,10 @@ namespace KNmMagbeBD
             catch (CommunicationException)
             {
                 this.InicializaServer();
-                object[] objArray2 = (object[]) pDataIN;
-                object[] objArray3 = null;
-                int num2 = this.com.EjecutarSQL(objArray2, out objArray3, out pStError);
-                pDataOUT = objArray3;
-                return num2;
+                object[] salida;
+                int resultado = this.com.EjecutarSQL((object[]) pDataIN, out salida, out pStError);
+                pDataOUT = salida;
+                return resultado;
             }
             catch (TimeoutException exception)
             {
@@ -556,11 +550,10 @@ namespace KNmMagbeBD
         {
             try
             {
-                object[] objArray = (object[]) pDataIn;
-                object[] objArray2 = null;
-                int num = this.com.Procedimiento(objArray, out objArray2, out pStError);
-                pDataOut = objArray2;
-                return num;
+                object[] salida;
+                int resultado = this.com.Procedimiento((object[]) pDataIn, out salida, out pStError);
+                pDataOut = salida;
+                return resultado;
             }
             catch (FaultException exception)
             {
@@ -584,11 +577,10 @@ namespace KNmMagbeBD
         {
             try
             {
-                object[] objArray = (object[]) pDataIn;
-                object[] objArray2 = null;
-                int num = this.com.Timer(objArray, out objArray2, out pStError);
-                pDataOut = objArray2;
-                return num;
+                object[] salida;
+                int resultado = this.com.Timer((object[]) pDataIn, out salida, out pStError);
+                pDataOut = salida;
+                return resultado;
             }
             catch (FaultException exception)
             {
@@ -612,11 +604,10 @@ namespace KNmMagbeBD
         {
             try
             {
-                object[] objArray = (object[]) pDataIn;
-                object[] objArray2 = null;
-                int num = this.com.Procesar(objArray, out objArray2, out pStError);
-                pDataOut = objArray2;
-                return num;
+                object[] salida;
+                int resultado = this.com.Procesar((object[]) pDataIn, out salida, out pStError);
+                pDataOut = salida;
+                return resultado;
             }
             catch (FaultException exception)
             {
